@@ -50,7 +50,7 @@ public partial class AddAgentWindow : Window
             // Eight hex characters of a new Guid keep stored file names short while making
             // collisions between logos unlikely.
             string shortGuid = Guid.NewGuid().ToString("N").Substring(0, 8);
-            string path = "/Users/devuser/dev/C#/valnoto/valnoto/bin/Debug/net8.0/agents/"+ shortGuid + ".jpg";
+            string path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "agents", shortGuid + ".jpg");
             bmp.Save(path);
             // Set only after the save succeeds, so saving an agent requires a copied logo.
             PathToImage = path;

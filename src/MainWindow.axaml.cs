@@ -235,10 +235,11 @@ public partial class MainWindow : Window
         DisplayAgents();
     }
 
-    public void AddAgent_OnClick(object? sender, RoutedEventArgs e)
+    public async void AddAgent_OnClick(object? sender, RoutedEventArgs e)
     {
         var addAgentWindow = new AddAgentWindow();
-        addAgentWindow.ShowDialog(this);
+        await addAgentWindow.ShowDialog(this);
+        DisplayAgents();
     }
 
     /// <summary>
