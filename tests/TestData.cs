@@ -7,10 +7,8 @@ using Avalonia.Controls;
 using Avalonia.Headless;
 using Avalonia.Interactivity;
 using Avalonia.Media.Imaging;
-using Avalonia.Platform;
 using Avalonia.Threading;
 using Microsoft.EntityFrameworkCore;
-using valnoto;
 using valnoto.Models;
 using Xunit;
 
