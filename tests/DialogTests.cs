@@ -41,8 +41,7 @@ public class AddAgentWindowTests : TestData
                 "74951234567", window.PathToImage, 3),
             (row.Address, row.Inn, row.Kpp, row.Priority, row.DirectorName, row.Email, row.Phone, row.Logo,
                 row.AgentTypeId));
-        var first = ((System.Collections.Generic.IEnumerable<MainWindow.AgentPresenter>)main.AgentListBox.ItemsSource!)
-            .First();
+        var first = Page(main)[0];
         Assert.Equal("Ясень", first.Title);
         Assert.NotNull(first.Image);
     }

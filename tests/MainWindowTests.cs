@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
@@ -17,9 +16,6 @@ public class MainWindowTests : TestData
         Dispatcher.UIThread.RunJobs();
         return window;
     }
-
-    private static List<MainWindow.AgentPresenter> Page(MainWindow window) =>
-        ((IEnumerable<MainWindow.AgentPresenter>)window.AgentListBox.ItemsSource!).ToList();
 
     private static string[] Titles(MainWindow window) => Page(window).Select(a => a.Title).ToArray();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -20,7 +21,7 @@ namespace valnoto.Tests;
 /// <summary>
 /// The program's own App on the headless platform, against the database that .ci/run makes.
 /// Each test starts from 23 agents "Агент 01" … "Агент 23": type by number mod 6 (01 is МФО,
-/// 02 ЗАО, 06 ООО), priority and phone "79000000NN" by number. Agents 01 to 05 have sales
+/// 02 ЗАО, 06 ООО), priority and phone "79000000NNN" by number. Agents 01 to 05 have sales
 /// worth 9999, 10000, 50000, 150000 and 500000 (one discount tier each) in two sales, the last
 /// in 2020 + number. Agent 01 has a logo file, 02 a logo that does not exist.
 /// </summary>
@@ -69,6 +70,10 @@ public abstract class TestData
         using var ctx = new DemoAgentsContext();
         return ctx.Agents.Single(a => a.Title == title);
     }
+
+    /// <summary>The agents that the main window's list shows on its current page.</summary>
+    protected static List<MainWindow.AgentPresenter> Page(MainWindow window) =>
+        ((IEnumerable<MainWindow.AgentPresenter>)window.AgentListBox.ItemsSource!).ToList();
 
     protected static void Click(Button button)
     {
