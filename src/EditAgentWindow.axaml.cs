@@ -113,7 +113,7 @@ public partial class EditAgentWindow : Window
             var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "agents", $"{shortGuid}.jpg");
             bmp.Save(path);
             // A relative path with a forward slash is stored. Otrisovka later resolves it against
-            // the current directory.
+            // the application folder.
             PathToImage = "agents/"+shortGuid+".jpg";
             
             
@@ -166,7 +166,7 @@ public partial class EditAgentWindow : Window
             
             if (!string.IsNullOrEmpty(agentPresenter.Logo))
             {
-                var logoPath = Path.Combine(Environment.CurrentDirectory, agentPresenter.Logo);
+                var logoPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, agentPresenter.Logo);
                 if (File.Exists(logoPath))
                 {
                     var bmp = new Bitmap(logoPath);
