@@ -13,7 +13,7 @@ namespace valnoto;
 public partial class EditAgentWindow : Window
 {
     public List<string> AgentTypesList { get; }
-    public Agent agentPresenter;
+    public Agent agent;
     public string PathToImage = string.Empty;
 
     public EditAgentWindow(Agent agentInput)
@@ -21,7 +21,7 @@ public partial class EditAgentWindow : Window
         using (DemoAgentsContext ctx = new DemoAgentsContext())
         {
             InitializeComponent();
-            agentPresenter = agentInput;
+            agent = agentInput;
             AgentTypesList = ctx.AgentTypes.Select(a => a.Title).ToList();
             TypeAgentAddCombobox.ItemsSource = AgentTypesList;
             
@@ -35,7 +35,7 @@ public partial class EditAgentWindow : Window
 
     /// <summary>
     /// Fields are checked and copied in order, and the first blank field or non-numeric priority
-    /// exits silently. Fields copied before that exit stay changed on agentPresenter, but nothing
+    /// exits silently. Fields copied before that exit stay changed on the agent, but nothing
     /// is saved.
     /// </summary>
     private async void EditAgent_OnClick(object? sender, RoutedEventArgs e)
@@ -45,52 +45,52 @@ public partial class EditAgentWindow : Window
             if (string.IsNullOrWhiteSpace(TitleTextBox.Text))
                 return;
 
-            agentPresenter.Title = TitleTextBox.Text;
+            agent.Title = TitleTextBox.Text;
             if (!int.TryParse(PriorityTextBox.Text, out int priority))
                 return;
 
-            agentPresenter.Priority = priority;
+            agent.Priority = priority;
             if (string.IsNullOrWhiteSpace(AddressTextBox.Text))
                 return;
 
-            agentPresenter.Address = AddressTextBox.Text;
+            agent.Address = AddressTextBox.Text;
             if (string.IsNullOrWhiteSpace(InnTextBox.Text))
                 return;
 
-            agentPresenter.Inn = InnTextBox.Text;
+            agent.Inn = InnTextBox.Text;
             if (string.IsNullOrWhiteSpace(KppTextBox.Text))
                 return;
 
-            agentPresenter.Kpp = KppTextBox.Text;
+            agent.Kpp = KppTextBox.Text;
             if (string.IsNullOrWhiteSpace(DirectorNameTextBox.Text))
                 return;
 
-            agentPresenter.DirectorName = DirectorNameTextBox.Text;
+            agent.DirectorName = DirectorNameTextBox.Text;
             if (string.IsNullOrWhiteSpace(PhoneNumberTextBox.Text))
                 return;
 
-            agentPresenter.Phone = PhoneNumberTextBox.Text;
+            agent.Phone = PhoneNumberTextBox.Text;
             if (string.IsNullOrWhiteSpace(EmailTextBox.Text))
                 return;
 
-            agentPresenter.Email = EmailTextBox.Text;
+            agent.Email = EmailTextBox.Text;
             object? selectedItem = TypeAgentAddCombobox.SelectedItem;
             AgentType? selectedAgentType = selectedItem as AgentType;
             if (selectedAgentType != null)
             {
-                agentPresenter.AgentTypeId = selectedAgentType.Id;
+                agent.AgentTypeId = selectedAgentType.Id;
             }
 
             if (!string.IsNullOrEmpty(PathToImage))
             {
-                agentPresenter.Logo = PathToImage;
+                agent.Logo = PathToImage;
             }
-            // agentPresenter comes from outside this context, so Update attaches it and marks
+            // The agent comes from outside this context, so Update attaches it and marks
             // every property modified. The whole row is written, not only the changed fields.
-            ctx.Agents.Update(agentPresenter);
+            ctx.Agents.Update(agent);
             await ctx.SaveChangesAsync();
             // The edited agent becomes the dialog result for the caller awaiting ShowDialog.
-            Close(agentPresenter);
+            Close(agent);
         }
     }
     private async Task<Bitmap?> SelectAndSaveImage()
@@ -144,7 +144,7 @@ public partial class EditAgentWindow : Window
                 AgentType foundAgentType = ctx.AgentTypes.FirstOrDefault(t => t.Title == selectedTitle);
                 if (foundAgentType != null)
                 {
-                    agentPresenter.AgentTypeId = foundAgentType.Id;
+                    agent.AgentTypeId = foundAgentType.Id;
                 }
             }
         }
@@ -154,33 +154,33 @@ public partial class EditAgentWindow : Window
     {
         using (DemoAgentsContext ctx = new DemoAgentsContext())
         {
-            TitleTextBox.Text = agentPresenter.Title;
+            TitleTextBox.Text = agent.Title;
             // Shown as plain integer text so that int.TryParse accepts it unchanged on save.
-            PriorityTextBox.Text = agentPresenter.Priority.ToString();
-            AddressTextBox.Text = agentPresenter.Address;
-            InnTextBox.Text = agentPresenter.Inn;
-            KppTextBox.Text = agentPresenter.Kpp;
-            DirectorNameTextBox.Text = agentPresenter.DirectorName;
-            PhoneNumberTextBox.Text = agentPresenter.Phone;
-            EmailTextBox.Text = agentPresenter.Email;
+            PriorityTextBox.Text = agent.Priority.ToString();
+            AddressTextBox.Text = agent.Address;
+            InnTextBox.Text = agent.Inn;
+            KppTextBox.Text = agent.Kpp;
+            DirectorNameTextBox.Text = agent.DirectorName;
+            PhoneNumberTextBox.Text = agent.Phone;
+            EmailTextBox.Text = agent.Email;
             
-            if (!string.IsNullOrEmpty(agentPresenter.Logo))
+            if (!string.IsNullOrEmpty(agent.Logo))
             {
-                var logoPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, agentPresenter.Logo);
+                var logoPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, agent.Logo);
                 if (File.Exists(logoPath))
                 {
                     var bmp = new Bitmap(logoPath);
                     AgentImage.Source = bmp;
                     // Keeps the existing logo path so an unchanged logo is written back as is.
-                    PathToImage = agentPresenter.Logo;
+                    PathToImage = agent.Logo;
                 }
             }
             
             // An AgentTypeId of 0 is treated as no type, and the combo box is left unselected.
-            if (agentPresenter.AgentTypeId != 0)
+            if (agent.AgentTypeId != 0)
             {
                 var agentTypeTitle = ctx.AgentTypes
-                    .FirstOrDefault(t => t.Id == agentPresenter.AgentTypeId)?.Title;
+                    .FirstOrDefault(t => t.Id == agent.AgentTypeId)?.Title;
                 if (agentTypeTitle != null)
                 {
                     TypeAgentAddCombobox.SelectedItem = agentTypeTitle;
