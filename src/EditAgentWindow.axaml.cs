@@ -74,8 +74,7 @@ public partial class EditAgentWindow : Window
                 return;
 
             agent.Email = EmailTextBox.Text;
-            object? selectedItem = TypeAgentAddCombobox.SelectedItem;
-            AgentType? selectedAgentType = selectedItem as AgentType;
+            AgentType? selectedAgentType = TypeAgentAddCombobox.SelectedItem as AgentType;
             if (selectedAgentType != null)
             {
                 agent.AgentTypeId = selectedAgentType.Id;
@@ -137,8 +136,7 @@ public partial class EditAgentWindow : Window
     {
         using (DemoAgentsContext ctx = new DemoAgentsContext())
         {
-            object? selectedItem = TypeAgentAddCombobox.SelectedItem;
-            string? selectedTitle = selectedItem as string;
+            string? selectedTitle = TypeAgentAddCombobox.SelectedItem as string;
             if (selectedTitle != null)
             {
                 AgentType foundAgentType = ctx.AgentTypes.FirstOrDefault(t => t.Title == selectedTitle);

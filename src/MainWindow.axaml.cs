@@ -248,13 +248,11 @@ public partial class MainWindow : Window
     private async void EditMenuItem_OnClick(object? sender, RoutedEventArgs e)
     {
         using var ctx = new DemoAgentsContext();
-        var selectedItem = AgentListBox.SelectedItem;
-        if (selectedItem is AgentPresenter selectedAgentPresenter)
+        if (AgentListBox.SelectedItem is AgentPresenter selectedAgentPresenter)
         {
             var agent = ctx.Agents.FirstOrDefault(a => a.Id == selectedAgentPresenter.Id);
             var editAgentWindow = new EditAgentWindow(agent);
-            // ReSharper disable once UnusedVariable
-            var updatedAgent = await editAgentWindow.ShowDialog<Agent?>(this);
+            await editAgentWindow.ShowDialog<Agent?>(this);
         }
 
         DisplayAgents();
