@@ -158,7 +158,7 @@ public partial class MainWindow : Window
         AgentListBox.ItemsSource = itemsOnCurrentPage;
         // The page count is the agent count rounded up to whole pages of ten, e.g. 23 agents give
         // "1 / 3". With no agents it shows "1 / 0".
-        CountAgentsTextBlock.Text = $"{currentPage + 1} / {Math.Ceiling(agents.Count / 10.0)}";
+        CountAgentsTextBlock.Text = $"{currentPage + 1} / {Math.Ceiling(agents.Count / (double)ItemsPerPage)}";
         BackButton.IsEnabled = currentPage > 0;
         // Next is enabled only while agents remain after this page, e.g. page index 1 with 23
         // agents: 20 < 23, so a third page exists.
